@@ -1,0 +1,18 @@
+namespace LANLETRA.AuditLogRetention.Business.Interfaces
+{
+    /// <summary>
+    /// Service interface.
+    /// </summary>
+    public interface IService
+    {
+        /// <summary>
+        /// Start service.
+        /// </summary>
+        void Start();
+        
+        /// <summary>
+        /// Stop service.
+        /// </summary>
+        void Stop();
+    }
+}
