@@ -34,7 +34,7 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
 
                     MonitorSettingsSection config = (MonitorSettingsSection)ConfigurationManager.GetSection("monitorSettingsGroup/monitorSettings");
                     int min = 1;
-                    if (config.Execution.IntervalType == ExecutionSettingsElement.Intervals.Minutes)
+                    if (config.Execution.IntervalType == ExecutionSettingsElement.Intervals.Eachtime)
                     {
                         min = config.Execution.Minutes;
                     }
@@ -44,7 +44,7 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
 
                     bool run = false;
                     string hour = System.DateTime.Now.ToString("HH:mm");
-                    if (config.Execution.IntervalType == ExecutionSettingsElement.Intervals.Times)
+                    if (config.Execution.IntervalType == ExecutionSettingsElement.Intervals.Followingtimes)
                     {
                         foreach (TimeElement time in config.Execution.Times)
                         {
@@ -122,7 +122,7 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
                 process = new Processes();
                 process.ExecutionDate = System.DateTime.Now;
                 process.ExportedToOlap = false;
-                process.Site = this.Path;
+                process.Site = string.Format("{0}/{1}", this.Path, this.List);
                 process.Status = "P";
                 process.ProcessMessage = "Processing...";
 
@@ -382,16 +382,16 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
         private string GetFile(string file, string language, string defaultLanguage, string folder)
         {
             string templates = file;
-            file = string.Format("{0}\\{2}\\BodyMail-{1}.html", templates, language, folder);
+            file = string.Format("{0}/{2}/BodyMail-{1}.html", templates, language, folder);
             if (!System.IO.File.Exists(file))
             {
                 if (language.IndexOf("-") > -1)
                 {
                     string onlylanguage = language.Substring(0, language.IndexOf("-"));
-                    file = string.Format("{0}\\{2}\\BodyMail-{1}.html", templates, onlylanguage, folder);
+                    file = string.Format("{0}/{2}/BodyMail-{1}.html", templates, onlylanguage, folder);
                     if (!System.IO.File.Exists(file))
                     {
-                        file = string.Format("{0}\\{2}\\BodyMail-{1}.html", templates, defaultLanguage, folder);
+                        file = string.Format("{0}/{2}/BodyMail-{1}.html", templates, defaultLanguage, folder);
                     }
                 }
             }

@@ -256,7 +256,7 @@ namespace LANLETRA.AuditLogRetention.DataAccess.Bases
 
             if (s.Length > maxLength)
             {
-                s = s.Substring(0, maxLength - 1);
+                s = s.Substring(0, maxLength);
             }
 
             return "'" + s.Trim().Replace("'", "''") + "'";
