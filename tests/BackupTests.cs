@@ -42,7 +42,7 @@ namespace LANLETRA.AuditLogRetention.Tests
 
         private void Run(string list, string job = "ExecuteLogBackup")
         {
-            Harness.Run(new AuditLogService { Path = _url, List = list, Language = "en" }, job);
+            Harness.Call(new AuditLogService { Path = _url, List = list, Language = "en" }, job);
         }
 
         private object Stored(string sql)

@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
-using LANLETRA.AuditLogRetention.Business.Implementations;
 using LANLETRA.AuditLogRetention.DataAccess.Bases;
 using Xunit;
 
@@ -59,11 +58,11 @@ namespace LANLETRA.AuditLogRetention.Tests
         }
 
         /// <summary>
-        /// Runs a job of the service at once, as its worker does when the schedule comes.
+        /// Calls a private method, such as a job that a worker runs when the schedule comes.
         /// </summary>
-        public static void Run(AuditLogService service, string job)
+        public static void Call(object target, string method, params object[] args)
         {
-            typeof(AuditLogService).GetMethod(job, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }
 
         public static object Scalar(string sql)

@@ -21,7 +21,7 @@ namespace LANLETRA.AuditLogRetention.Tests
         [Fact]
         public void ASuccessfulBackupMailsEveryAddressTheFilledSuccessTemplate()
         {
-            Harness.Run(new AuditLogService { Path = _url, List = "*", Language = "en" }, "ExecuteLogBackup");
+            Harness.Call(new AuditLogService { Path = _url, List = "*", Language = "en" }, "ExecuteLogBackup");
 
             string mail = Assert.Single(Harness.MailsAbout(_url));
             Assert.Contains("RCPT TO:<administrator@localhost>", mail);
@@ -37,7 +37,7 @@ namespace LANLETRA.AuditLogRetention.Tests
         public void AFailedRunMailsTheFailureTemplateOfTheFallbackLanguageUnlessFailureEmailIsOff()
         {
             AuditLogService service = new AuditLogService { Path = _url, List = "Nope", Language = "en-GB" };
-            Harness.Run(service, "ExecuteLogBackup");
+            Harness.Call(service, "ExecuteLogBackup");
 
             string mail = Assert.Single(Harness.MailsAbout(_url));
             Assert.Contains("Subject: Audit Log Retention - The audit data backup failed", mail);
@@ -47,7 +47,7 @@ namespace LANLETRA.AuditLogRetention.Tests
             notification.FailureEmail = false;
             try
             {
-                Harness.Run(service, "ExecuteLogBackup");
+                Harness.Call(service, "ExecuteLogBackup");
             }
             finally
             {

@@ -17,11 +17,6 @@ namespace LANLETRA.AuditLogRetention.Tests
     /// </summary>
     public class ServiceTests
     {
-        private static void Call(AuditLogRetentionService service, string method, params object[] args)
-        {
-            typeof(AuditLogRetentionService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, args);
-        }
-
         [Fact]
         public void TheServiceStoresTheConfiguredListsWithinItsFirstIntervalAndStops()
         {
@@ -34,12 +29,12 @@ namespace LANLETRA.AuditLogRetention.Tests
             string count = "SELECT COUNT(*) FROM AuditData WHERE SiteId = '" + siteId + "'";
 
             AuditLogRetentionService service = new AuditLogRetentionService();
-            Call(service, "OnStart", new object[] { new string[0] });
+            Harness.Call(service, "OnStart", new object[] { new string[0] });
             for (int second = 0; second < 100 && Convert.ToInt32(Harness.Scalar(count)) < 2; second++)
             {
                 Thread.Sleep(1000);
             }
-            Call(service, "OnStop");
+            Harness.Call(service, "OnStop");
 
             Assert.Equal(2L, Harness.Scalar(count));
             List<AuditLogService> workers = (List<AuditLogService>)typeof(AuditLogRetentionService)
