@@ -77,6 +77,26 @@ namespace LANLETRA.AuditLogRetention.Tests
         }
 
         [Fact]
+        public void AnEntryOfAMinuteAgoIsStoredOnAServerBehindUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                WriteSite(Harness.Entry("Documents", _report, 1, DateTime.UtcNow.AddMinutes(-1)));
+                Run("*");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+
+            Assert.Equal(1, AuditRows());
+        }
+
+        [Fact]
         public void ASingleListStoresOnlyThatListsEntries()
         {
             WriteSite(_entries);

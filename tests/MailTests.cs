@@ -34,6 +34,26 @@ namespace LANLETRA.AuditLogRetention.Tests
         }
 
         [Fact]
+        public void AMailThatCannotBeSentLeavesTheSuccessfulBackupAndCleanSucceeded()
+        {
+            NotificationSettingsElement notification = ((MonitorSettingsSection)ConfigurationManager.GetSection("monitorSettingsGroup/monitorSettings")).Notification;
+            string server = notification.SmtpServer;
+            notification.SmtpServer = "mail.invalid";
+            try
+            {
+                AuditLogService service = new AuditLogService { Path = _url, List = "*", Language = "en" };
+                Harness.Call(service, "ExecuteLogBackup");
+                Assert.Equal("S", Harness.LastProcess(_url, "Status"));
+                Harness.Call(service, "ExecuteLogCleanData");
+                Assert.Equal("S", Harness.LastProcess(_url, "Status"));
+            }
+            finally
+            {
+                notification.SmtpServer = server;
+            }
+        }
+
+        [Fact]
         public void AFailedRunMailsTheFailureTemplateOfTheFallbackLanguageUnlessFailureEmailIsOff()
         {
             AuditLogService service = new AuditLogService { Path = _url, List = "Nope", Language = "en-GB" };

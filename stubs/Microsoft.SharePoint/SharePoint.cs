@@ -1,10 +1,11 @@
 // Stand-in for SharePoint's server object model (Microsoft.SharePoint), a host server that can't be had here.
 // Only the members that AuditLogService calls. A site is one XML file (see example-site.xml): the site URL's
-// path names the file under the working directory, with .xml added.
+// path names the file under the working directory, with .xml added. Audit times are UTC, as SharePoint's are.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint
@@ -192,7 +193,7 @@ namespace Microsoft.SharePoint
             MachineIP = (string)entry.Attribute("machineIp");
             DocLocation = (string)entry.Attribute("docLocation");
             LocationType = Parse<SPAuditLocationType>(entry, "locationType");
-            Occurred = (DateTime)entry.Attribute("occurred");
+            Occurred = XmlConvert.ToDateTime((string)entry.Attribute("occurred"), XmlDateTimeSerializationMode.Utc);
             Event = Parse<SPAuditEventType>(entry, "event");
             EventName = (string)entry.Attribute("eventName");
             EventSource = Parse<SPAuditEventSource>(entry, "eventSource");

@@ -155,7 +155,7 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
                                 {
                                     foreach (Microsoft.SharePoint.SPAuditEntry item in data)
                                     {
-                                        if (item.Occurred > process.LastExecutionDate && item.Occurred <= process.ExecutionDate)
+                                        if (item.Occurred.ToLocalTime() > process.LastExecutionDate && item.Occurred.ToLocalTime() <= process.ExecutionDate)
                                         {
                                             Sites siteEntity = new Sites();
                                             siteEntity.SiteId = item.SiteId.ToString();
@@ -235,7 +235,14 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
                 process.Status = "S";
                 process.ProcessMessage = "";
                 dao.CompleteProcessAuditData(process);
-                SendEmail(0, process);
+                try
+                {
+                    SendEmail(0, process);
+                }
+                catch (Exception exMail)
+                {
+                    ExceptionHandler.HandleException(exMail, "AuditLogRetention");
+                }
             }
             catch (Exception ex)
             { 
@@ -291,7 +298,14 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
                 process.Status = "S";
                 process.ProcessMessage = "";
                 dao.CompleteProcessCleanData(process);
-                SendEmail(2, process);
+                try
+                {
+                    SendEmail(2, process);
+                }
+                catch (Exception exMail)
+                {
+                    ExceptionHandler.HandleException(exMail, "AuditLogRetention");
+                }
             }
             catch (Exception ex)
             {
