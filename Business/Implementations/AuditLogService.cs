@@ -386,9 +386,9 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
             if (send)
             {
                 string subject = "";
-                string body = MailsC.Mails.GetEmailBody(this.Language, process.ExecutionDate, process.Status, process.ProcessMessage, process.Site, file, process.IdProcess, out subject);
+                string body = Mails.GetEmailBody(this.Language, process.ExecutionDate, process.Status, process.ProcessMessage, process.Site, file, process.IdProcess, out subject);
 
-                MailsC.Mails.SendMail(mailsTo.ToString(), body, config.Notification.Sender, config.Notification.SmtpServer, subject);
+                Mails.SendMail(mailsTo.ToString(), body, config.Notification.Sender, config.Notification.SmtpServer, subject);
             }
 
         }
