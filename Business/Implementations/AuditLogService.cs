@@ -128,109 +128,106 @@ namespace LANLETRA.AuditLogRetention.Business.Implementations
 
                 dao = DataAccess.DataAccess.AuditLogDao;
                 dao.BeginProcessAuditData(process);
-                if (elevatedCode == null)
+                elevatedCode = delegate
                 {
-                    elevatedCode = delegate
+                    using (SPSite site = new SPSite(Path))
                     {
-                        using (SPSite site = new SPSite(Path))
+                        using (SPWeb web = site.OpenWeb())
                         {
-                            using (SPWeb web = site.OpenWeb())
+                            SPAuditQuery query;
+                            SPAuditEntryCollection data = null;
+                            query = new SPAuditQuery(site);
+
+                            if (this.List != "*")
                             {
-                                SPAuditQuery query;
-                                SPAuditEntryCollection data = null;
-                                query = new SPAuditQuery(site);
+                                SPList list = web.Lists[this.List];
+                                query.RestrictToList(list);
+                            }
+                            data = web.Audit.GetEntries(query);
 
-                                if (this.List != "*")
+                            if (data == null)
+                            {
+                                ExceptionHandler.HandleInformation("No data to process", "AuditLogRetention");
+                            }
+                            else
+                            {
+                                foreach (Microsoft.SharePoint.SPAuditEntry item in data)
                                 {
-                                    SPList list = web.Lists[this.List];
-                                    query.RestrictToList(list);
-                                }
-                                data = web.Audit.GetEntries(query);
-
-                                if (data == null)
-                                {
-                                    ExceptionHandler.HandleInformation("No data to process", "AuditLogRetention");
-                                }
-                                else
-                                {
-                                    foreach (Microsoft.SharePoint.SPAuditEntry item in data)
+                                    if (item.Occurred.ToLocalTime() > process.LastExecutionDate && item.Occurred.ToLocalTime() <= process.ExecutionDate)
                                     {
-                                        if (item.Occurred.ToLocalTime() > process.LastExecutionDate && item.Occurred.ToLocalTime() <= process.ExecutionDate)
+                                        Sites siteEntity = new Sites();
+                                        siteEntity.SiteId = item.SiteId.ToString();
+                                        siteEntity.SiteName = Path;
+                                        if (string.IsNullOrEmpty(siteEntity.SiteName))
                                         {
-                                            Sites siteEntity = new Sites();
-                                            siteEntity.SiteId = item.SiteId.ToString();
-                                            siteEntity.SiteName = Path;
-                                            if (string.IsNullOrEmpty(siteEntity.SiteName))
-                                            {
-                                                siteEntity.SiteName = "Missing Name";
-                                            }
-                                            dao.InsertSite(siteEntity);
+                                            siteEntity.SiteName = "Missing Name";
+                                        }
+                                        dao.InsertSite(siteEntity);
 
-                                            Items itemEntity = new Items();
-                                            itemEntity.ItemId = item.ItemId.ToString();
-                                            itemEntity.ItemName = "Missing Name";
-                                            foreach (SPList list in web.Lists)
-                                            {
-                                                try
-                                                {
-                                                    Microsoft.SharePoint.SPListItem listItem = list.GetItemByUniqueId(item.ItemId);
-                                                    if (listItem != null)
-                                                    {
-                                                        itemEntity.ItemName = listItem.Name;
-                                                        break;
-                                                    }                                                
-
-                                                }
-                                                catch (Exception)
-                                                {
-                                                }
-                                            }
-
-                                            itemEntity.SiteId = item.SiteId.ToString();
-                                            dao.InsertItem(itemEntity);
-
-                                            Users userEntity = new Users();
-                                            userEntity.SiteId = item.SiteId.ToString();
-                                            userEntity.UserId = item.UserId;
-                                            userEntity.LoginName = "Missing Name";
-                                            userEntity.Name = "Missing Name";
+                                        Items itemEntity = new Items();
+                                        itemEntity.ItemId = item.ItemId.ToString();
+                                        itemEntity.ItemName = "Missing Name";
+                                        foreach (SPList list in web.Lists)
+                                        {
                                             try
                                             {
-                                                Microsoft.SharePoint.SPUser userSp = web.SiteUsers.GetByID(item.UserId);
-                                                userEntity.LoginName = userSp.LoginName;
-                                                userEntity.Name = userSp.Name;
+                                                Microsoft.SharePoint.SPListItem listItem = list.GetItemByUniqueId(item.ItemId);
+                                                if (listItem != null)
+                                                {
+                                                    itemEntity.ItemName = listItem.Name;
+                                                    break;
+                                                }                                                
+
                                             }
                                             catch (Exception)
                                             {
                                             }
-
-                                            dao.InsertUser(userEntity);
-
-                                            AuditData auditDataEntity = new AuditData();
-                                            auditDataEntity.DocLocation = item.DocLocation;
-                                            auditDataEntity.Event = item.Event.ToString();
-                                            auditDataEntity.EventData = item.EventData;
-                                            auditDataEntity.EventName = item.EventName;
-                                            auditDataEntity.EventSource = item.EventSource.ToString();
-                                            auditDataEntity.IdProcess = process.IdProcess;
-                                            auditDataEntity.ItemId = item.ItemId.ToString();
-                                            auditDataEntity.ItemType = (int)item.ItemType;
-                                            auditDataEntity.LocationType = item.LocationType.ToString();
-                                            auditDataEntity.MachineIp = item.MachineIP;
-                                            auditDataEntity.MachineName = item.MachineName;
-                                            auditDataEntity.Occurred = item.Occurred;
-                                            auditDataEntity.SiteId = item.SiteId.ToString();
-                                            auditDataEntity.SourceName = item.SourceName;
-                                            auditDataEntity.UserId = item.UserId;
-                                            dao.InsertAuditData(auditDataEntity);
-
                                         }
+
+                                        itemEntity.SiteId = item.SiteId.ToString();
+                                        dao.InsertItem(itemEntity);
+
+                                        Users userEntity = new Users();
+                                        userEntity.SiteId = item.SiteId.ToString();
+                                        userEntity.UserId = item.UserId;
+                                        userEntity.LoginName = "Missing Name";
+                                        userEntity.Name = "Missing Name";
+                                        try
+                                        {
+                                            Microsoft.SharePoint.SPUser userSp = web.SiteUsers.GetByID(item.UserId);
+                                            userEntity.LoginName = userSp.LoginName;
+                                            userEntity.Name = userSp.Name;
+                                        }
+                                        catch (Exception)
+                                        {
+                                        }
+
+                                        dao.InsertUser(userEntity);
+
+                                        AuditData auditDataEntity = new AuditData();
+                                        auditDataEntity.DocLocation = item.DocLocation;
+                                        auditDataEntity.Event = item.Event.ToString();
+                                        auditDataEntity.EventData = item.EventData;
+                                        auditDataEntity.EventName = item.EventName;
+                                        auditDataEntity.EventSource = item.EventSource.ToString();
+                                        auditDataEntity.IdProcess = process.IdProcess;
+                                        auditDataEntity.ItemId = item.ItemId.ToString();
+                                        auditDataEntity.ItemType = (int)item.ItemType;
+                                        auditDataEntity.LocationType = item.LocationType.ToString();
+                                        auditDataEntity.MachineIp = item.MachineIP;
+                                        auditDataEntity.MachineName = item.MachineName;
+                                        auditDataEntity.Occurred = item.Occurred;
+                                        auditDataEntity.SiteId = item.SiteId.ToString();
+                                        auditDataEntity.SourceName = item.SourceName;
+                                        auditDataEntity.UserId = item.UserId;
+                                        dao.InsertAuditData(auditDataEntity);
+
                                     }
                                 }
                             }
                         }
-                    };
-                }
+                    }
+                };
                 Microsoft.SharePoint.SPSecurity.RunWithElevatedPrivileges(elevatedCode);
                 process.Status = "S";
                 process.ProcessMessage = "";
